@@ -1,0 +1,63 @@
+using System;
+
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ConferenceSchedule.View
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SessionView : ContentPage
+    {
+        /// <summary>
+        /// Toolbar item and tapped icon both forward to the same view model command; the sender
+        /// becomes the command parameter, so the command receives the ToolbarItem on iOS and the
+        /// Image on Android.
+        /// </summary>
+        private async void ChangeToolbarItems(object sender, EventArgs args)
+        {
+            ((ViewModel.SessionViewModel)BindingContext).TappedFavIconCommand.Execute(sender);
+        }
+
+        public SessionView(Model.SessionModel item)
+        {
+            InitializeComponent();
+
+            ViewModel.SessionViewModel viewModel = new ViewModel.SessionViewModel(item);
+            viewModel.Navigation = this.Navigation;
+            BindingContext = viewModel;
+
+            // Codebehind Platform Check
+            if (Device.RuntimePlatform == "iOS")
+            {
+                // The view model's FavIcon is cast to FileImageSource because ToolbarItem.Icon
+                // only accepts file images.
+                ToolbarItem fav = new ToolbarItem { Text = "Fav", Icon = (FileImageSource)((ViewModel.SessionViewModel)BindingContext).FavIcon, Order = ToolbarItemOrder.Primary, Priority = 1 };
+                fav.Clicked += ChangeToolbarItems;
+                ToolbarItems.Add(fav);
+            }
+            else if (Device.RuntimePlatform == "Android")
+            {
+                FavIcon.Source = ((ViewModel.SessionViewModel)BindingContext).FavIcon;
+            }
+
+            var FavIconTap = new TapGestureRecognizer();
+            FavIconTap.CommandParameter = FavIcon;
+            // Binding by path resolves against the page's BindingContext, which is already set.
+            FavIconTap.SetBinding(TapGestureRecognizer.CommandProperty, "TappedFavIconCommand");
+            FavIcon.GestureRecognizers.Add(FavIconTap);
+
+            // Only "deutsch" and "english" get a flag; any other language leaves FlagImage empty.
+            switch (((ViewModel.SessionViewModel)BindingContext).Language)
+            {
+                case "deutsch":
+                    FlagImage.Source = "Germany_icon.png";
+                    break;
+                case "english":
+                    FlagImage.Source = "English_Language_Flag.png";
+                    break;
+                default:
+                    break;
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace ConferenceSchedule.ViewModel
+{
+    /// <summary>
+    /// Holds no state or behaviour.
+    /// </summary>
+    public class NavigationViewModel
+    {
+        public NavigationViewModel()
+        {
+        }
+    }
+}
