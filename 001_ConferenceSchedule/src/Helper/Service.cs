@@ -94,7 +94,7 @@ namespace ConferenceSchedule.Helper
         /// <summary>
         /// Base address shared by all requests.
         /// </summary>
-        const string Odata = @"http://conference-odata-service.example/";
+        static string Odata => Environment.GetEnvironmentVariable("CONFERENCE_ODATA_URL") ?? @"http://conference-odata-service.example/";
 
         internal static string GetLastDownload()
         {
