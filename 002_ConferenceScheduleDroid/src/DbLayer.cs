@@ -7,6 +7,8 @@ using System.Reflection;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
+[assembly: Dependency(typeof(ConferenceSchedule.Droid.DbLayer))]
+
 namespace ConferenceSchedule.Droid
 {
     /// <summary>

@@ -1,0 +1,55 @@
+using ConferenceSchedule.Droid;
+using ConferenceSchedule.Interface;
+using ConferenceSchedule.Model;
+using ConferenceSchedule.Model.Navigation;
+using ConferenceSchedule.View;
+using Xamarin.Forms;
+
+namespace ConferenceSchedule.Tests;
+
+public class StartTests : Phone
+{
+    [Fact]
+    public async Task StartShowsTheMenuAndScheduleAndCachesEventsAndSpeakers()
+    {
+        Launch();
+
+        var menu = ((NavigationMaster)MainPage.Master).ListView.ItemsSource.Cast<NavigationMenuItem>();
+        Assert.Equal(new[] { "Schedule", "Speakers", "Favorites" }, menu.Select(item => item.Title));
+        Assert.IsType<ScheduleView>(DetailRoot);
+        WaitUntil(() => App.DataStorage.GetSpeakers().Count == 3, "the speakers are cached");
+        Assert.Equal(new[] { "Developer Days 2025", "Cloud Summit 2025" }, (await App.DataStorage.GetEvents()).Select(e => e.WORKTITLE));
+        Assert.Contains(App.DataStorage.GetSpeakers(), s => s.LASTNAME == "O'Neil");
+    }
+
+    [Fact]
+    public async Task StartFromANotificationDownloadsEverything()
+    {
+        Launch();
+        WaitUntil(() => App.DataStorage.GetSpeakers().Count == 3, "the speakers are cached");
+        await App.DataStorage.ChangeCurrenEvent("Developer Days 2025");
+        service.Change(data => data["ScheduleModel"][0]["TITLE"] = "Keynote moved");
+
+        Launch("Session title was changed");
+
+        WaitUntil(() => App.DataStorage.GetSchedule("where Title = 'Keynote moved'").Count == 1, "the changed schedule is downloaded");
+        Assert.Equal(2, App.DataStorage.GetDates().Count);
+    }
+
+    [Fact]
+    public void DbLayerKeepsQuotesAndLongTextsAndGivesDefaultsForNoRow()
+    {
+        Launch();
+        WaitUntil(() => App.DataStorage.GetSpeakers().Count == 3, "the speakers are cached");
+        var vita = string.Concat(Enumerable.Repeat("Talks about 'quotes'. ", 1400));
+
+        App.DataStorage.SaveSpeakers(new[] { new SpeakerModel { ID = "x'1", FIRSTNAME = "Mary", LASTNAME = "O'Hara", VITA = vita, PICTURE = "it's.png" } });
+
+        var speaker = App.DataStorage.GetSpeaker("Mary", "O'Hara");
+        Assert.True(vita.Length >= 29000);
+        Assert.Equal(("x'1", vita, "it's.png"), (speaker.ID, speaker.VITA, speaker.PICTURE));
+        var db = DependencyService.Get<IDbLayer>();
+        Assert.Null(db.ExecuteScalar<string>("select Vita from Speaker where Id = 'none'"));
+        Assert.Equal(0, db.ExecuteScalar<int>("select RoomCode from Schedule"));
+    }
+}
