@@ -1,6 +1,8 @@
 using System.Collections.Concurrent;
 using Android.Content;
 using ConferenceSchedule.Droid;
+using ConferenceSchedule.Helper;
+using ConferenceSchedule.Model;
 using ConferenceSchedule.View;
 using Xamarin.Forms;
 
@@ -18,6 +20,9 @@ public abstract class Phone : IDisposable
 
     protected Phone()
     {
+        // Apps of earlier tests, and their subscriptions to the app's messages, are gone.
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
         Environment.SetEnvironmentVariable("ANDROID_FILES_DIR", Directory.CreateTempSubdirectory().FullName);
         screenWriter = TextWriter.Synchronized(screen);
         Console.SetOut(screenWriter);
@@ -51,6 +56,19 @@ public abstract class Phone : IDisposable
     protected static Page DetailRoot => ((NavigationPage)MainPage.Detail).RootPage;
 
     protected static Page TopPage => ((NavigationPage)MainPage.Detail).CurrentPage;
+
+    protected static ScheduleView SchedulePage => (ScheduleView)DetailRoot;
+
+    /// <summary>The sessions that a day's tab of the schedule page lists, by slot.</summary>
+    protected static IEnumerable<Grouping<string, SessionModel>> Slots(Page day) =>
+        ((ListView)((ContentPage)day).Content).ItemsSource.Cast<Grouping<string, SessionModel>>();
+
+    protected static async Task StartWithCurrentEvent(string eventName)
+    {
+        Launch();
+        WaitUntil(() => App.DataStorage.GetSpeakers().Count == 3, "the speakers are cached");
+        await App.DataStorage.ChangeCurrenEvent(eventName);
+    }
 
     protected static void WaitUntil(Func<bool> condition, string what)
     {

@@ -23,20 +23,6 @@ public class StartTests : Phone
     }
 
     [Fact]
-    public async Task StartFromANotificationDownloadsEverything()
-    {
-        Launch();
-        WaitUntil(() => App.DataStorage.GetSpeakers().Count == 3, "the speakers are cached");
-        await App.DataStorage.ChangeCurrenEvent("Developer Days 2025");
-        service.Change(data => data["ScheduleModel"][0]["TITLE"] = "Keynote moved");
-
-        Launch("Session title was changed");
-
-        WaitUntil(() => App.DataStorage.GetSchedule("where Title = 'Keynote moved'").Count == 1, "the changed schedule is downloaded");
-        Assert.Equal(2, App.DataStorage.GetDates().Count);
-    }
-
-    [Fact]
     public void DbLayerKeepsQuotesAndLongTextsAndGivesDefaultsForNoRow()
     {
         Launch();

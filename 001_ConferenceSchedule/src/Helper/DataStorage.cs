@@ -19,13 +19,13 @@ namespace ConferenceSchedule.Helper
 
         public DataStorage()
         {
-            // A remote change notice triggers a full refresh; the completion message is sent when
-            // the refresh task ends, which happens before the async download itself has finished.
+            // A remote change notice triggers a full refresh; the completion message is sent once
+            // the download has finished.
             MessagingCenter.Subscribe<object>(this, "Remote Db Changed", async (a) => {
                 await Task.Run( () =>
                 {
                     // download all data
-                    DownloadData();
+                    return DownloadData();
 
                 }).ContinueWith(p=>MessagingCenter.Send<object>(this, "Download after change Complete"));
             });
@@ -122,7 +122,7 @@ namespace ConferenceSchedule.Helper
         /// With a current event, this refreshes speakers, that event's schedule and the derived day
         /// list, in that order, because the days are read back from the saved schedule.
         /// </summary>
-        public async void DownloadData()
+        public async Task DownloadData()
         {
             try
             {
