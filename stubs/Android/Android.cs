@@ -18,13 +18,14 @@ namespace Android.Content
 
         public Res.Resources Resources { get; } = new Res.Resources();
 
-        /// <summary>Makes the activity that the intent names and runs its OnCreate, as Android does.</summary>
-        public void StartActivity(Intent intent)
+        /// <summary>Makes the activity that the intent names and runs its OnCreate on the main thread, as
+        /// Android does; returns once it has run.</summary>
+        public void StartActivity(Intent intent) => MainThread.Run(() =>
         {
             var activity = (Activity)Activator.CreateInstance(intent.Component);
             activity.Intent = intent;
             activity.OnCreate(null);
-        }
+        });
     }
 
     public class Intent
@@ -133,6 +134,81 @@ namespace Android.OS
         public string GetString(string key) => values.TryGetValue(key, out var value) ? value : null;
 
         public void PutString(string key, string value) => values[key] = value;
+    }
+}
+
+namespace Android.OS
+{
+    using System.Collections.Concurrent;
+    using System.Runtime.ExceptionServices;
+    using System.Threading;
+
+    /// <summary>The app's main (UI) thread: it runs what is posted to it in order, and its synchronization
+    /// context brings the app's awaits back to it, as Android's main looper does.</summary>
+    internal static class MainThread
+    {
+        static readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
+        static readonly Thread thread = Start();
+
+        public static bool IsCurrent => Thread.CurrentThread == thread;
+
+        public static void Post(Action action) => queue.Add(action);
+
+        /// <summary>Runs the action on the main thread and waits for it.</summary>
+        public static void Run(Action action)
+        {
+            if (IsCurrent)
+            {
+                action();
+                return;
+            }
+            ExceptionDispatchInfo failure = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                Post(() =>
+                {
+                    try
+                    {
+                        action();
+                    }
+                    catch (Exception e)
+                    {
+                        failure = ExceptionDispatchInfo.Capture(e);
+                    }
+                    done.Set();
+                });
+                done.Wait();
+            }
+            failure?.Throw();
+        }
+
+        static Thread Start()
+        {
+            var main = new Thread(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(new Looper());
+                foreach (var action in queue.GetConsumingEnumerable())
+                {
+                    try
+                    {
+                        action();
+                    }
+                    catch (Exception e)
+                    {
+                        Util.Log.Error("AndroidRuntime", "FATAL EXCEPTION: main " + e);
+                    }
+                }
+            }) { IsBackground = true, Name = "main" };
+            main.Start();
+            return main;
+        }
+
+        class Looper : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback callback, object state) => MainThread.Post(() => callback(state));
+
+            public override void Send(SendOrPostCallback callback, object state) => Run(() => callback(state));
+        }
     }
 }
 

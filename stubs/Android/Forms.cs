@@ -1,6 +1,6 @@
 // Stand-in for the Xamarin.Forms Android platform (Xamarin.Forms.Platform.Android), which can't be had here.
-// Forms.Init gives Xamarin.Forms its platform services; LoadApplication shows the app's main page on the
-// console, the phone's screen. No page is drawn: an action sheet is printed with numbered buttons and is
+// Forms.Init gives Xamarin.Forms its platform services, with the phone's main thread; LoadApplication shows
+// the app's main page on the console, the phone's screen. No page is drawn: an action sheet is printed with numbered buttons and is
 // answered by the next line of standard input (a number or a button's text; end of input dismisses it).
 using System;
 using System.Collections.Concurrent;
@@ -33,14 +33,13 @@ namespace Xamarin.Forms
 
         class PlatformServices : IPlatformServices
         {
-            public bool IsInvokeRequired => false;
+            public bool IsInvokeRequired => !MainThread.IsCurrent;
 
             public string RuntimePlatform => Device.Android;
 
             public OSAppTheme RequestedTheme => OSAppTheme.Light;
 
-            /// <summary>The console has no UI thread of its own: main-thread work runs where it is asked for.</summary>
-            public void BeginInvokeOnMainThread(Action action) => action();
+            public void BeginInvokeOnMainThread(Action action) => MainThread.Post(action);
 
             public Ticker CreateTicker() => new TimerTicker();
 
@@ -85,29 +84,12 @@ namespace Xamarin.Forms
             public void QuitApplication() => throw new NotSupportedException();
         }
 
-        /// <summary>Drives animations from a timer; one lock keeps its list of running animations whole.</summary>
+        /// <summary>Drives animations on the main thread from a timer.</summary>
         class TimerTicker : Ticker
         {
-            readonly object gate = new object();
             Timer timer;
 
-            public override int Insert(Func<long, bool> timeout)
-            {
-                lock (gate)
-                    return base.Insert(timeout);
-            }
-
-            public override void Remove(int handle)
-            {
-                lock (gate)
-                    base.Remove(handle);
-            }
-
-            protected override void EnableTimer() => timer = new Timer(_ =>
-            {
-                lock (gate)
-                    SendSignals();
-            }, null, 16, 16);
+            protected override void EnableTimer() => timer = new Timer(_ => MainThread.Post(() => SendSignals()), null, 16, 16);
 
             protected override void DisableTimer() => timer?.Dispose();
         }

@@ -120,26 +120,24 @@ namespace Com.Sap.Ultralitejni17
         {
             get
             {
-                using (var command = Command("select last_insert_rowid()", false))
-                    lock (this)
+                lock (this)
+                    using (var command = Command("select last_insert_rowid()", false))
                         return (long)command.ExecuteScalar();
             }
         }
 
         public IPreparedStatement PrepareStatement(string sql) => new PreparedStatement(this, sql);
 
-        /// <summary>A change opens the transaction that Commit ends.</summary>
+        /// <summary>A change opens the transaction that Commit ends; callers hold the connection's lock
+        /// until the command has run.</summary>
         internal SqliteCommand Command(string sql, bool changes)
         {
-            lock (this)
-            {
-                if (changes && transaction == null)
-                    transaction = sqlite.BeginTransaction();
-                var command = sqlite.CreateCommand();
-                command.CommandText = Autoincrement.Replace(sql, "");
-                command.Transaction = transaction;
-                return command;
-            }
+            if (changes && transaction == null)
+                transaction = sqlite.BeginTransaction();
+            var command = sqlite.CreateCommand();
+            command.CommandText = Autoincrement.Replace(sql, "");
+            command.Transaction = transaction;
+            return command;
         }
 
         public void Commit()
@@ -170,16 +168,16 @@ namespace Com.Sap.Ultralitejni17
 
         public bool Execute()
         {
-            using (var command = Bind(true))
-                lock (connection)
+            lock (connection)
+                using (var command = Bind(true))
                     command.ExecuteNonQuery();
             return true;
         }
 
         public IResultSet ExecuteQuery()
         {
-            using (var command = Bind(false))
             lock (connection)
+            using (var command = Bind(false))
             using (var reader = command.ExecuteReader())
             {
                 var schema = reader.GetSchemaTable();

@@ -3,6 +3,7 @@ using Android.Content;
 using ConferenceSchedule.Droid;
 using ConferenceSchedule.Helper;
 using ConferenceSchedule.Model;
+using ConferenceSchedule.Model.Navigation;
 using ConferenceSchedule.View;
 using Xamarin.Forms;
 
@@ -20,9 +21,6 @@ public abstract class Phone : IDisposable
 
     protected Phone()
     {
-        // Apps of earlier tests, and their subscriptions to the app's messages, are gone.
-        GC.Collect();
-        GC.WaitForPendingFinalizers();
         Environment.SetEnvironmentVariable("ANDROID_FILES_DIR", Directory.CreateTempSubdirectory().FullName);
         screenWriter = TextWriter.Synchronized(screen);
         Console.SetOut(screenWriter);
@@ -35,8 +33,10 @@ public abstract class Phone : IDisposable
         var intent = new Intent(launcher, typeof(MainActivity));
         if (message != null)
             intent.PutExtra("Message", message);
-        // As on the phone, the app runs on a thread of its own, not in the test's synchronization context.
-        Task.Run(() => launcher.StartActivity(intent)).Wait();
+        launcher.StartActivity(intent);
+        // The apps of earlier tests, and their subscriptions to the app's messages, are gone.
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
     }
 
     protected string Screen
@@ -61,14 +61,47 @@ public abstract class Phone : IDisposable
 
     /// <summary>The sessions that a day's tab of the schedule page lists, by slot.</summary>
     protected static IEnumerable<Grouping<string, SessionModel>> Slots(Page day) =>
-        ((ListView)((ContentPage)day).Content).ItemsSource.Cast<Grouping<string, SessionModel>>();
+        Find<ListView>(day).ItemsSource.Cast<Grouping<string, SessionModel>>();
 
-    protected static async Task StartWithCurrentEvent(string eventName)
+    /// <summary>Runs a user's action on the phone's main thread.</summary>
+    protected static void OnPhone(Action action) => Device.InvokeOnMainThreadAsync(action).Wait();
+
+    /// <summary>A first start, until its downloads are saved and the event picker is open. Tests end with
+    /// the app at rest: the app's database layer serves whichever app started last.</summary>
+    protected void Start()
     {
         Launch();
+        WaitForScreen("3. Cancel");
         WaitUntil(() => App.DataStorage.GetSpeakers().Count == 3, "the speakers are cached");
-        await App.DataStorage.ChangeCurrenEvent(eventName);
     }
+
+    /// <summary>A first start, and the user answers the event picker.</summary>
+    protected void StartAndChooseEvent(string answer)
+    {
+        Start();
+        Type(answer);
+        WaitUntil(() => SchedulePage.Children.Count == 2, "the chosen event's days are shown");
+    }
+
+    protected static Page SelectMenuEntry(string title)
+    {
+        var menu = ((NavigationMaster)MainPage.Master).ListView;
+        var entry = menu.ItemsSource.Cast<NavigationMenuItem>().ToList().FindIndex(item => item.Title == title);
+        OnPhone(() => menu.NotifyRowTapped(entry, null));
+        return MainPage.Detail;
+    }
+
+    protected static void TapRow(ListView list, int group, int row) => OnPhone(() => list.NotifyRowTapped(group, row, null));
+
+    /// <summary>The first element of that type on a page.</summary>
+    protected static T Find<T>(Element element) where T : Element =>
+        element as T ?? ((IElementController)element).LogicalChildren.Select(Find<T>).FirstOrDefault(found => found != null);
+
+    /// <summary>The texts of the labels and buttons on a page.</summary>
+    protected static List<string> Texts(Element element) =>
+        ((IElementController)element).LogicalChildren.SelectMany(Texts)
+            .Prepend(element is Label label ? label.Text : (element as Button)?.Text)
+            .Where(text => text != null).ToList();
 
     protected static void WaitUntil(Func<bool> condition, string what)
     {

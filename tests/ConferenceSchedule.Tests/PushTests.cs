@@ -12,13 +12,13 @@ public class PushTests : Phone
     static Task Receive(string name) => Task.Run(() =>
         new FirebaseNotificationService().OnMessageReceived(new RemoteMessage("hub", new Dictionary<string, string> { ["name"] = name })));
 
-    /// <summary>Receives the message and gives the session titles that the schedule page shows when the
-    /// app says that the download after the change is complete.</summary>
+    /// <summary>Receives the message and gives the session titles that the schedule page shows once the
+    /// main thread has handled the app's word that the download after the change is complete.</summary>
     async Task<List<string>> ReceiveAndWaitForTheRefresh(string name)
     {
         List<string> shown = null;
-        MessagingCenter.Subscribe<object>(this, "Download after change Complete", _ =>
-            shown = SchedulePage.Children.SelectMany(Slots).SelectMany(slot => slot).Select(s => s.TITLE).ToList());
+        MessagingCenter.Subscribe<object>(this, "Download after change Complete", _ => Device.BeginInvokeOnMainThread(() =>
+            shown = SchedulePage.Children.SelectMany(Slots).SelectMany(slot => slot).Select(s => s.TITLE).ToList()));
         await Receive(name);
         WaitUntil(() => shown != null, "the download after the change is complete");
         MessagingCenter.Unsubscribe<object>(this, "Download after change Complete");
@@ -40,7 +40,7 @@ public class PushTests : Phone
     [Fact]
     public async Task ASessionMessageReloadsTheSchedulePageWithTheChangedScheduleAndNotifies()
     {
-        await StartWithCurrentEvent("Developer Days 2025");
+        StartAndChooseEvent("Developer Days 2025");
         service.Change(data => data["ScheduleModel"][1]["TITLE"] = "Async, revisited");
 
         var shownWhenComplete = await ReceiveAndWaitForTheRefresh("session");
@@ -53,9 +53,9 @@ public class PushTests : Phone
     [Fact]
     public async Task AMessageWithAnUnknownNameIsShownAsNews()
     {
-        Launch();
+        Start();
 
-        await Receive("Keynote streamed");
+        await ReceiveAndWaitForTheRefresh("Keynote streamed");
 
         WaitForScreen("Notification: News: Keynote streamed");
     }
@@ -63,16 +63,20 @@ public class PushTests : Phone
     [Fact]
     public async Task TappingTheNotificationStartsTheAppFromItThatDownloadsEverything()
     {
-        await StartWithCurrentEvent("Developer Days 2025");
+        StartAndChooseEvent("Developer Days 2025");
         await ReceiveAndWaitForTheRefresh("slot");
         WaitForScreen("Notification: Time: Time has changed");
         var first = Application.Current;
-        service.Change(data => data["ScheduleModel"][0]["TITLE"] = "Keynote moved");
+        service.Change(data =>
+        {
+            data["ScheduleModel"][0]["TITLE"] = "Keynote moved";
+            data["ScheduleModel"][0]["CONFERENCEDAY"] = "2025-03-19T00:00:00";
+        });
 
-        await Task.Run(() => NotificationManager.FromContext(new Android.Content.Context()).Notifications[0].ContentIntent.Send());
+        NotificationManager.FromContext(new Android.Content.Context()).Notifications[0].ContentIntent.Send();
 
         Assert.NotSame(first, Application.Current);
-        WaitUntil(() => App.DataStorage.GetSchedule("where Title = 'Keynote moved'").Count == 1, "the changed schedule is downloaded");
-        Assert.Equal(2, App.DataStorage.GetDates().Count);
+        WaitUntil(() => App.DataStorage.GetDates().Count == 3, "the changed schedule and its days are downloaded");
+        Assert.Single(App.DataStorage.GetSchedule("where Title = 'Keynote moved'"));
     }
 }

@@ -12,21 +12,32 @@ public class StartTests : Phone
     [Fact]
     public async Task StartShowsTheMenuAndScheduleAndCachesEventsAndSpeakers()
     {
-        Launch();
+        Start();
 
         var menu = ((NavigationMaster)MainPage.Master).ListView.ItemsSource.Cast<NavigationMenuItem>();
         Assert.Equal(new[] { "Schedule", "Speakers", "Favorites" }, menu.Select(item => item.Title));
         Assert.IsType<ScheduleView>(DetailRoot);
-        WaitUntil(() => App.DataStorage.GetSpeakers().Count == 3, "the speakers are cached");
         Assert.Equal(new[] { "Developer Days 2025", "Cloud Summit 2025" }, (await App.DataStorage.GetEvents()).Select(e => e.WORKTITLE));
         Assert.Contains(App.DataStorage.GetSpeakers(), s => s.LASTNAME == "O'Neil");
+        Assert.DoesNotContain("Connection Error", Screen);
+    }
+
+    [Fact]
+    public void AFirstStartWithTheServiceDownReportsEachFailedDownload()
+    {
+        ConferenceService.Down();
+
+        Launch();
+
+        // The start's download, the event picker's, and then the picker's empty list.
+        WaitForScreen("Toast: Connection Error", 3);
+        Assert.DoesNotContain("Events", Screen);
     }
 
     [Fact]
     public void DbLayerKeepsQuotesAndLongTextsAndGivesDefaultsForNoRow()
     {
-        Launch();
-        WaitUntil(() => App.DataStorage.GetSpeakers().Count == 3, "the speakers are cached");
+        Start();
         var vita = string.Concat(Enumerable.Repeat("Talks about 'quotes'. ", 1400));
 
         App.DataStorage.SaveSpeakers(new[] { new SpeakerModel { ID = "x'1", FIRSTNAME = "Mary", LASTNAME = "O'Hara", VITA = vita, PICTURE = "it's.png" } });

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 
@@ -16,6 +17,9 @@ namespace ConferenceSchedule.Helper
     public class DataStorage
     {
         IDbLayer dbLayer;
+        // The start and the event picker both download events and speakers; one at a time, so that
+        // their deletes and inserts don't interleave, and the picker reads no half-saved list.
+        readonly SemaphoreSlim eventDownload = new SemaphoreSlim(1);
 
         public DataStorage()
         {
@@ -78,7 +82,17 @@ namespace ConferenceSchedule.Helper
 
         public async Task<ObservableCollection<EventModel>> GetEvents()
         {
-            var list = await Task.Run(() => dbLayer.ExecuteQuery<EventModel>("Select * from Event"));
+            // Not while a download is saving the events: the list would be part of them.
+            await eventDownload.WaitAsync();
+            List<EventModel> list;
+            try
+            {
+                list = await Task.Run(() => dbLayer.ExecuteQuery<EventModel>("Select * from Event"));
+            }
+            finally
+            {
+                eventDownload.Release();
+            }
 
             if ( list.Count > 0 )
                 return new ObservableCollection<EventModel>(list);
@@ -87,25 +101,20 @@ namespace ConferenceSchedule.Helper
         }
 
         /// <summary>
-        /// async void: exceptions thrown after the first await do not reach this catch or the
-        /// caller, and callers cannot await completion.
+        /// The task ends once events and speakers are saved; a failure reaches the catch below.
         /// </summary>
-        public async void DownloadData(bool init)
+        public async Task DownloadData(bool init)
         {
+            await eventDownload.WaitAsync();
             try
             {
                 if (this.GetCurrentEvent() == null)
                 {
 
-                    // The speaker download is chained with ContinueWith, so it runs even when
-                    // saving events throws.
                     await Task.Run(async () =>
                     {
-                        // download events
+                        // download events, then speakers
                         SaveEvents(await Service.GetConferences());
-
-                    }).ContinueWith(async (a) =>
-                    {
                         SaveSpeakers(await Service.getSpeakers());
                     });
                 }
@@ -114,6 +123,10 @@ namespace ConferenceSchedule.Helper
             {
                 // connection error
                 Device.BeginInvokeOnMainThread(() => DependencyService.Get<IToast>().MakeToastLong("Connection Error"));
+            }
+            finally
+            {
+                eventDownload.Release();
             }
 
         }

@@ -29,7 +29,7 @@ namespace ConferenceSchedule.View
         void OnSyncTapped(object obj)
         {
             Task.Run(() => MessagingCenter.Send<object>(this, "StartSync"))
-                .ContinueWith(a => App.DataStorage.DownloadData())
+                .ContinueWith(a => App.DataStorage.DownloadData()).Unwrap()
                 .ContinueWith(a => MessagingCenter.Send<object>(this, "StopSync"));
         }
 

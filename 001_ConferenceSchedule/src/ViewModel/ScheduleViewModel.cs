@@ -71,11 +71,11 @@ namespace ConferenceSchedule.ViewModel
             {
                 var namesOfEvents = await App.DataStorage.GetEvents();
 
-                // With no stored events, a download is started and the list is read again; if it
+                // With no stored events, they are downloaded and the list is read again; if it
                 // is still empty, the error toast below is shown.
                 if (namesOfEvents.Count == 0)
                 {
-                    App.DataStorage.DownloadData(true);
+                    await App.DataStorage.DownloadData(true);
                     namesOfEvents = await App.DataStorage.GetEvents();
                 }
 
