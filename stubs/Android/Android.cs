@@ -37,8 +37,6 @@ namespace Android.Content
 
         public Type Component { get; }
 
-        public ActivityFlags Flags { get; private set; }
-
         /// <summary>Null until an extra is put, as on Android.</summary>
         public Bundle Extras { get; private set; }
 
@@ -49,11 +47,7 @@ namespace Android.Content
             return this;
         }
 
-        public Intent AddFlags(ActivityFlags flags)
-        {
-            Flags |= flags;
-            return this;
-        }
+        public Intent AddFlags(ActivityFlags flags) => this;
     }
 
     [Flags]
@@ -116,10 +110,7 @@ namespace Android.App
     {
         public IntentFilterAttribute(string[] actions)
         {
-            Actions = actions;
         }
-
-        public string[] Actions { get; }
     }
 }
 

@@ -113,7 +113,7 @@ public abstract class Phone : IDisposable
     protected void WaitForScreen(string text, int times = 1) =>
         WaitUntil(() => Screen.Split(text).Length > times, $"the screen shows \"{text}\" {times} time(s):\n{Screen}");
 
-    public virtual void Dispose()
+    public void Dispose()
     {
         keyboard.Lines.CompleteAdding();
         service.Dispose();
