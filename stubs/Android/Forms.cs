@@ -1,7 +1,8 @@
 // Stand-in for the Xamarin.Forms Android platform (Xamarin.Forms.Platform.Android), which can't be had here.
 // Forms.Init gives Xamarin.Forms its platform services, with the phone's main thread; LoadApplication shows
-// the app's main page on the console, the phone's screen. No page is drawn: an action sheet is printed with numbered buttons and is
-// answered by the next line of standard input (a number or a button's text; end of input dismisses it).
+// the app's main page on the console, the phone's screen. No page is drawn: an action sheet is printed with
+// numbered buttons and is answered by the next line of standard input (a number or a button's text; end of
+// input dismisses it).
 using System;
 using System.Collections.Concurrent;
 using System.IO;
