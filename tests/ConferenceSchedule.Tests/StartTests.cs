@@ -23,6 +23,29 @@ public class StartTests : Phone
     }
 
     [Fact]
+    public async Task AFirstStartFromANotificationCachesEventsAndSpeakersWithNoConnectionError()
+    {
+        // A phone busy with its start, as on a cold start: the start's download gets a thread only once the
+        // app is up, and then runs at the same time as the notification's, each on a thread of its own.
+        ThreadPool.GetMinThreads(out var workers, out var ports);
+        var threads = Math.Max(ThreadPool.ThreadCount, 8);
+        ThreadPool.SetMinThreads(threads, threads);
+        var busy = new ManualResetEventSlim();
+        for (var i = 0; i < threads; i++)
+            ThreadPool.QueueUserWorkItem(_ => busy.Wait());
+        Launch("Session title was changed");
+        busy.Set();
+
+        WaitForScreen("3. Cancel");
+        // Its turn comes after the start's downloads, and the main thread has shown what they reported.
+        Assert.Equal(2, (await App.DataStorage.GetEvents()).Count);
+        Assert.Equal(3, App.DataStorage.GetSpeakers().Count);
+        OnPhone(() => { });
+        Assert.DoesNotContain("Connection Error", Screen);
+        ThreadPool.SetMinThreads(workers, ports);
+    }
+
+    [Fact]
     public void AFirstStartWithTheServiceDownReportsEachFailedDownload()
     {
         ConferenceService.Down();

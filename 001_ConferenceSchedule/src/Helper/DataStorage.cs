@@ -17,8 +17,8 @@ namespace ConferenceSchedule.Helper
     public class DataStorage
     {
         IDbLayer dbLayer;
-        // The start and the event picker both download events and speakers; one at a time, so that
-        // their deletes and inserts don't interleave, and the picker reads no half-saved list.
+        // The start, the event picker and the full refresh all download events and speakers; one at a
+        // time, so that their deletes and inserts don't interleave, and the picker reads no half-saved list.
         readonly SemaphoreSlim eventDownload = new SemaphoreSlim(1);
 
         public DataStorage()
@@ -137,6 +137,7 @@ namespace ConferenceSchedule.Helper
         /// </summary>
         public async Task DownloadData()
         {
+            await eventDownload.WaitAsync();
             try
             {
                 if ( this.GetCurrentEvent() != null)
@@ -158,6 +159,10 @@ namespace ConferenceSchedule.Helper
             {
                 // connection error
                 Device.BeginInvokeOnMainThread(() => DependencyService.Get<IToast>().MakeToastLong("Connection Error"));
+            }
+            finally
+            {
+                eventDownload.Release();
             }
         }
 
