@@ -116,6 +116,8 @@ public abstract class Phone : IDisposable
     public void Dispose()
     {
         keyboard.Lines.CompleteAdding();
+        // The end of input dismisses a sheet that is still open: it says so on this screen, not the next test's.
+        WaitUntil(() => Screen.Split("Events: ").Length >= Screen.Split("\n  1. ").Length, "the open sheet is dismissed");
         service.Dispose();
     }
 
