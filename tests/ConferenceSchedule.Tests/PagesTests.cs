@@ -1,3 +1,4 @@
+using ConferenceSchedule.Helper;
 using ConferenceSchedule.Model;
 using ConferenceSchedule.View;
 using Xamarin.Forms;
@@ -12,7 +13,7 @@ public class PagesTests : Phone
     static List<string> Titles(IEnumerable<SessionModel> sessions) => sessions.Select(session => session.TITLE).ToList();
 
     [Fact]
-    public void ChoosingAnEventShowsOneTabPerDayWithItsSessionsBySlot()
+    public async Task ChoosingAnEventShowsOneTabPerDayWithItsSessionsBySlot()
     {
         StartAndChooseEvent("1");
 
@@ -22,6 +23,9 @@ public class PagesTests : Phone
         Assert.Equal(new[] { "09:00 | 10:00", "10:30 | 11:30" }, slots.Select(slot => slot.Key));
         Assert.Equal(new[] { "Eröffnung: Apps für Kliniken", "Async in Practice" }, Titles(slots[0]));
         Assert.Equal(new[] { "09:00 | 10:30", "11:00 | 12:00" }, Slots(SchedulePage.Children[1]).Select(slot => slot.Key));
+        // Reloaded events, the chosen one no longer first: it stays the current event.
+        App.DataStorage.SaveEvents((await Service.GetConferences()).Reverse());
+        Assert.Equal("Developer Days 2025", App.DataStorage.GetCurrentEvent()?.WORKTITLE);
     }
 
     [Fact]

@@ -359,8 +359,7 @@ namespace ConferenceSchedule.Helper
         /// </summary>
         public void SaveEvents(IEnumerable<EventModel> events)
         {
-            // This reads the first Event row, which need not be the one marked current.
-            EventModel currentEvent = dbLayer.ExecuteScalar<EventModel>("select id, Worktitle, IsCurrent  from Event");
+            EventModel currentEvent = GetCurrentEvent();
                 
             dbLayer.ExecuteNonQuery("delete from event");
             foreach (EventModel ev in events)

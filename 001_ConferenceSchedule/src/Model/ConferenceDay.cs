@@ -29,9 +29,8 @@ namespace ConferenceSchedule.Model
         public override int GetHashCode()
         {
 
-            // The hash uses the full DateTime text, so two days that are equal but differ in time
-            // of day get different hashes.
-            return string.Format("{0}", CONFDAY).GetHashCode();
+            // The hash uses the date alone, as Equals does, so equal days get equal hashes.
+            return CONFDAY.Date.GetHashCode();
         }
     }
 }
