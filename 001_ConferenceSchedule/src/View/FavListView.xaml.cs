@@ -20,7 +20,7 @@ namespace ConferenceSchedule.View
         void ListView_ItemTapped(object sender, ItemTappedEventArgs e)
         {
             ((FavListViewModel)BindingContext).TappedItemCommand.Execute(sender);
-            ((ListView)sender).SelectedItem = sender;
+            ((ListView)sender).SelectedItem = null;
         }
     }
 }

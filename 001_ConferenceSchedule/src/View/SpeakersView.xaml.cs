@@ -21,7 +21,7 @@ namespace ConferenceSchedule.View
 		void Handle_ItemTapped(object sender, ItemTappedEventArgs e)
 		{
 			((SpeakersViewModel)BindingContext).TappedItemCommand.Execute(sender);
-			((ListView)sender).SelectedItem = sender;
+			((ListView)sender).SelectedItem = null;
 		}
 	}
 }

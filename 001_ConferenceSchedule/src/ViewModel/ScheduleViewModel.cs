@@ -122,9 +122,9 @@ namespace ConferenceSchedule.ViewModel
                     });
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-
+                Device.BeginInvokeOnMainThread(() => DependencyService.Get<IToast>().MakeToastLong("Connection Error"));
             }
 
         }
