@@ -60,10 +60,19 @@ namespace ConferenceSchedule.Droid
 			} else {
 				Java.IO.Reader tReader = resultSet.GetClobReader(col);
 				char[] tBufReadBuffer = new char[resultSet.GetSize(col)];
-				// A single Read may return fewer characters than requested; the unread tail then
-				// stays as null characters.
-				tReader.Read(tBufReadBuffer);
-				retVal = new string(tBufReadBuffer);
+				// A single Read may return fewer characters than requested, so it reads until the
+				// buffer is full or the text ends.
+				int tRead = 0, tCount;
+				try
+				{
+					while (tRead < tBufReadBuffer.Length && (tCount = tReader.Read(tBufReadBuffer, tRead, tBufReadBuffer.Length - tRead)) > 0)
+						tRead += tCount;
+				}
+				finally
+				{
+					tReader.Close();
+				}
+				retVal = new string(tBufReadBuffer, 0, tRead);
 			}
 			return retVal;
 
@@ -78,19 +87,25 @@ namespace ConferenceSchedule.Droid
             IPreparedStatement ps = conn.PrepareStatement(query);
             IResultSet rs = ps.ExecuteQuery();
 
-            while (rs.Next())
+            try
             {
-                // T needs a public parameterless constructor.
-                var rowObj = (T)Activator.CreateInstance(typeof(T));
+                while (rs.Next())
+                {
+                    // T needs a public parameterless constructor.
+                    var rowObj = (T)Activator.CreateInstance(typeof(T));
 
-                mapToObject(rowObj, rs, typeof(T));
+                    mapToObject(rowObj, rs, typeof(T));
 
-                results.Add(rowObj);
+                    results.Add(rowObj);
 
+                }
             }
-
-            // The statement is closed only on success; an exception while reading leaves it open.
-            ps.Close();
+            finally
+            {
+                // Closed also when reading a row throws.
+                rs.Close();
+                ps.Close();
+            }
 
             return results;
         }
@@ -148,17 +163,23 @@ namespace ConferenceSchedule.Droid
             IPreparedStatement ps = conn.PrepareStatement(query);
             IResultSet rs = ps.ExecuteQuery();
 
-            if (rs.Next())
+            try
             {
-                var resultType = typeof(T);
-                if (typeProcessor.ContainsKey(resultType))
+                if (rs.Next())
                 {
-                    var typeProc = typeProcessor[resultType];
-                    retVal = (T)typeProc(rs, 1);
+                    var resultType = typeof(T);
+                    if (typeProcessor.ContainsKey(resultType))
+                    {
+                        var typeProc = typeProcessor[resultType];
+                        retVal = (T)typeProc(rs, 1);
+                    }
                 }
             }
-
-            ps.Close();
+            finally
+            {
+                rs.Close();
+                ps.Close();
+            }
 
             return retVal;
         }

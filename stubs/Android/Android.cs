@@ -260,11 +260,13 @@ namespace Java.IO
             this.source = source;
         }
 
-        /// <summary>Reads up to the buffer's length; -1 at the end.</summary>
-        public int Read(char[] buffer)
+        /// <summary>Reads up to count characters into the buffer from offset on; -1 at the end.</summary>
+        public int Read(char[] buffer, int offset, int count)
         {
-            var read = source.Read(buffer, 0, buffer.Length);
-            return read == 0 && buffer.Length > 0 ? -1 : read;
+            var read = source.Read(buffer, offset, count);
+            return read == 0 && count > 0 ? -1 : read;
         }
+
+        public void Close() => source.Dispose();
     }
 }

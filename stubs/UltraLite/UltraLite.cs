@@ -50,6 +50,8 @@ namespace Com.Sap.Ultralitejni17
         double GetDouble(int column);
         int GetSize(int column);
         Java.IO.Reader GetClobReader(int column);
+
+        void Close();
     }
 
     public interface IResultSetMetadata
@@ -241,5 +243,7 @@ namespace Com.Sap.Ultralitejni17
         public int GetSize(int column) => GetString(column)?.Length ?? 0;
 
         public Java.IO.Reader GetClobReader(int column) => new Java.IO.Reader(new StringReader(GetString(column) ?? ""));
+
+        public void Close() => rows.Clear();
     }
 }
