@@ -21,9 +21,9 @@ namespace ConferenceSchedule.Droid
         {
             var refreshedToken = FirebaseInstanceId.Instance.Token;
             Log.Debug(TAG, $"Refreshed token: {refreshedToken}");
-            SendRegistrationRokenToAzureNotificationHub(refreshedToken);
+            SendRegistrationTokenToAzureNotificationHub(refreshedToken);
         }
-        void SendRegistrationRokenToAzureNotificationHub(string refreshedToken)
+        void SendRegistrationTokenToAzureNotificationHub(string refreshedToken)
         {
             // Registration is network I/O, so it runs off the calling thread and is not awaited.
             Task.Run(async () =>

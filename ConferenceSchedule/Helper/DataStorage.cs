@@ -193,7 +193,7 @@ namespace ConferenceSchedule.Helper
         /// Order matters: the flag must be switched before the schedule is replaced, and the dates
         /// are derived from the new schedule.
         /// </summary>
-        public async Task ChangeCurrenEvent(string eventName)
+        public async Task ChangeCurrentEvent(string eventName)
         {
             try
             {

@@ -93,7 +93,7 @@ namespace ConferenceSchedule.ViewModel
                         // The model is rebuilt only if the switch succeeded; on failure the old
                         // schedule stays and a toast is shown from the main thread, because the
                         // continuation may run on another thread.
-                        await App.DataStorage.ChangeCurrenEvent(result)
+                        await App.DataStorage.ChangeCurrentEvent(result)
                             .ContinueWith(a =>
                             {
                                 if (a.Exception == null)
