@@ -312,11 +312,11 @@ namespace ConferenceSchedule.Helper
         /// </summary>
         public void SetFavSession(string Id, int Isfav)
         {
-            int tmp = (Isfav == 0) ? 1 : 0;
+            int newIsFav = (Isfav == 0) ? 1 : 0;
             
             try
             {
-                dbLayer.ExecuteNonQuery(string.Format("Update Schedule Set IsFav = {0} where Id = '{1}'", tmp, Escape(Id)));
+                dbLayer.ExecuteNonQuery(string.Format("Update Schedule Set IsFav = {0} where Id = '{1}'", newIsFav, Escape(Id)));
                 dbLayer.Commit();
             }
             catch (Exception e)

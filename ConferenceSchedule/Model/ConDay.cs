@@ -28,9 +28,9 @@ namespace ConferenceSchedule.Model
 
             // Sorting by start time before grouping keeps the slots in time order, because GroupBy
             // keeps the order in which keys first appear.
-            var sorted = from Session in Sessions
-                         orderby Session.STARTTIME
-                         group Session by Session.GroupName into sessionGroup
+            var sorted = from session in Sessions
+                         orderby session.STARTTIME
+                         group session by session.GroupName into sessionGroup
                          select new Grouping<string, SessionModel>(sessionGroup.Key, sessionGroup);
 
 

@@ -16,11 +16,11 @@ namespace ConferenceSchedule.Model
             // Show blocks for each day
             List<ConferenceDay> dates = App.DataStorage.GetDates(); 
 
-            ObservableCollection<ConDay> List = new ObservableCollection<ConDay>();
+            ObservableCollection<ConDay> days = new ObservableCollection<ConDay>();
             foreach (var date in dates)
-                List.Add(new ConDay(date.CONFDAY));
+                days.Add(new ConDay(date.CONFDAY));
 
-            Schedule = List;
+            Schedule = days;
 
             // Null when no event is current.
             EventName = App.DataStorage.GetCurrentEvent()?.WORKTITLE;

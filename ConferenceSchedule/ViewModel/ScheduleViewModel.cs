@@ -69,22 +69,22 @@ namespace ConferenceSchedule.ViewModel
         {
             try
             {
-                var namesOfEvents = await App.DataStorage.GetEvents();
+                var events = await App.DataStorage.GetEvents();
 
                 // With no stored events, they are downloaded and the list is read again; if it
                 // is still empty, the error toast below is shown.
-                if (namesOfEvents.Count == 0)
+                if (events.Count == 0)
                 {
                     await App.DataStorage.DownloadData(true);
-                    namesOfEvents = await App.DataStorage.GetEvents();
+                    events = await App.DataStorage.GetEvents();
                 }
 
-                IEnumerable<string> eventsName = namesOfEvents.Select(x => x.WORKTITLE);
+                IEnumerable<string> eventNames = events.Select(x => x.WORKTITLE);
 
-                if (eventsName.Count() != 0)
+                if (eventNames.Count() != 0)
                 {
                     var result = await Application.Current.MainPage.DisplayActionSheet(
-                        "Events", "Cancel", null, eventsName.ToArray());
+                        "Events", "Cancel", null, eventNames.ToArray());
 
                     // DisplayActionSheet returns the cancel text, or null when the sheet is
                     // dismissed; only a real event title goes on.
