@@ -21,7 +21,7 @@ namespace ConferenceSchedule.View
                 "",
                 () =>
                 {
-                    ((ScheduleViewModel)BindingContext).ChangeEventCommand.Execute(null);
+                    model.ChangeEventCommand.Execute(null);
                 },
                 ToolbarItemOrder.Primary,
                 1));

@@ -29,15 +29,13 @@ namespace ConferenceSchedule.View
             // Codebehind Platform Check
             if (Device.RuntimePlatform == "iOS")
             {
-                // The view model's FavIcon is cast to FileImageSource because ToolbarItem.Icon
-                // only accepts file images.
-                ToolbarItem fav = new ToolbarItem { Text = "Fav", Icon = (FileImageSource)((ViewModel.SessionViewModel)BindingContext).FavIcon, Order = ToolbarItemOrder.Primary, Priority = 1 };
+                ToolbarItem fav = new ToolbarItem { Text = "Fav", Icon = viewModel.FavIcon, Order = ToolbarItemOrder.Primary, Priority = 1 };
                 fav.Clicked += ChangeToolbarItems;
                 ToolbarItems.Add(fav);
             }
             else if (Device.RuntimePlatform == "Android")
             {
-                FavIcon.Source = ((ViewModel.SessionViewModel)BindingContext).FavIcon;
+                FavIcon.Source = viewModel.FavIcon;
             }
 
             var FavIconTap = new TapGestureRecognizer();
@@ -47,7 +45,7 @@ namespace ConferenceSchedule.View
             FavIcon.GestureRecognizers.Add(FavIconTap);
 
             // Only "deutsch" and "english" get a flag; any other language leaves FlagImage empty.
-            switch (((ViewModel.SessionViewModel)BindingContext).Language)
+            switch (viewModel.Language)
             {
                 case "deutsch":
                     FlagImage.Source = "Germany_icon.png";
