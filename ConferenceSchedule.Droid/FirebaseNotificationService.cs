@@ -104,7 +104,7 @@ namespace ConferenceSchedule.Droid
 					// Creating a channel that already exists does not duplicate it, so repeating
 					// this per message is harmless.
 					notificationManager.CreateNotificationChannel(mChannel);
-					notificationBuilder.SetChannelId("ConferenceChannel");
+					notificationBuilder.SetChannelId(channelId);
 				}
 
 				// Id 0 is fixed, so each new message replaces the previous notification rather

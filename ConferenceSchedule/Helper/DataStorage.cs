@@ -442,7 +442,7 @@ namespace ConferenceSchedule.Helper
                 Escape(Session.ID),
                 Escape(Session.WORKTITLE),
                 Escape(Session.TITLE),
-                Session.ABSTRACT?.Replace("'", "''"),
+                Escape(Session.ABSTRACT),
                 Escape(Session.FIRSTNAME),
                 Escape(Session.LASTNAME),
                 Escape(Session.SESSIONID),

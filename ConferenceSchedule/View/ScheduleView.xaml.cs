@@ -38,7 +38,7 @@ namespace ConferenceSchedule.View
             ((ScheduleViewModel)BindingContext).TappedItemCommand.Execute(sender);
             // Selection is cleared after each tap so the row doesn't stay highlighted; UWP keeps
             // its selection.
-            if (Device.RuntimePlatform != "UWP")
+            if (Device.RuntimePlatform != Device.UWP)
             {
                 ((ListView)sender).SelectedItem = null;
             }

@@ -27,13 +27,13 @@ namespace ConferenceSchedule.View
             BindingContext = viewModel;
 
             // Codebehind Platform Check
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 ToolbarItem fav = new ToolbarItem { Text = "Fav", Icon = viewModel.FavIcon, Order = ToolbarItemOrder.Primary, Priority = 1 };
                 fav.Clicked += ChangeToolbarItems;
                 ToolbarItems.Add(fav);
             }
-            else if (Device.RuntimePlatform == "Android")
+            else if (Device.RuntimePlatform == Device.Android)
             {
                 FavIcon.Source = viewModel.FavIcon;
             }
