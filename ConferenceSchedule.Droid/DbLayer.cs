@@ -31,18 +31,16 @@ namespace ConferenceSchedule.Droid
 			typeProcessor.Add(typeof(bool), (resultSet, col) => resultSet.GetBoolean(col));
 			typeProcessor.Add(typeof(DateTime), (resultSet, col) =>
 			{
-				var retVal = new DateTime();
 				try
 				{
 					// Dates are stored as yyyyMMdd text, e.g. "20180315" gives 15 March 2018;
 					// other formats fall back to a general parse, which throws if that also fails.
-					retVal = DateTime.ParseExact(resultSet.GetString(col), "yyyyMMdd", null);
+					return DateTime.ParseExact(resultSet.GetString(col), "yyyyMMdd", null);
 				}
 				catch
 				{
-					retVal = DateTime.Parse(resultSet.GetString(col));
+					return DateTime.Parse(resultSet.GetString(col));
 				}
-				return retVal;
 			});
 			typeProcessor.Add(typeof(double), (resultSet, col) => resultSet.GetDouble(col));
 		}

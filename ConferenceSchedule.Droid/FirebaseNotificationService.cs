@@ -98,8 +98,7 @@ namespace ConferenceSchedule.Droid
 					mChannel.Description = channelDescription;
 					mChannel.EnableLights(true);
 					mChannel.EnableVibration(true);
-					var col = Xamarin.Forms.Color.Blue;
-					mChannel.LightColor = (int)col.ToAndroid();
+					mChannel.LightColor = (int)Xamarin.Forms.Color.Blue.ToAndroid();
 
 					// Creating a channel that already exists does not duplicate it, so repeating
 					// this per message is harmless.

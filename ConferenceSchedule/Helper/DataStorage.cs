@@ -343,9 +343,7 @@ namespace ConferenceSchedule.Helper
         {
             try
             {
-                var dates = dbLayer.ExecuteQuery<ConferenceDay>("select ConfDay from Dates");
-                
-                return dates;
+                return dbLayer.ExecuteQuery<ConferenceDay>("select ConfDay from Dates");
             }
             catch (Exception e)
             {

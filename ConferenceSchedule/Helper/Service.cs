@@ -33,9 +33,7 @@ namespace ConferenceSchedule.Helper
                 });
 
 
-                var entries = await client.For<EventModel>("EventModel").FindEntriesAsync();
-
-                return entries;
+                return await client.For<EventModel>("EventModel").FindEntriesAsync();
             }
             catch (Exception e)
             {
@@ -55,9 +53,7 @@ namespace ConferenceSchedule.Helper
                 });
 
 
-                var entries = await client.For<CoSpeakerModel>("SessionCoSpeakerModel").FindEntriesAsync();
-
-                return entries;
+                return await client.For<CoSpeakerModel>("SessionCoSpeakerModel").FindEntriesAsync();
             }
             catch (Exception e)
             {
@@ -80,9 +76,7 @@ namespace ConferenceSchedule.Helper
                     IgnoreResourceNotFoundException = true
                 });
 
-                var entries = await client.For<SpeakerModel>("SpeakerModel").FindEntriesAsync();
-
-                return entries;
+                return await client.For<SpeakerModel>("SpeakerModel").FindEntriesAsync();
             }
             catch (Exception e)
             {
@@ -188,9 +182,7 @@ namespace ConferenceSchedule.Helper
             });
 
 
-            var entries = await client.For<EventModel>("EventModel").FindEntriesAsync();
-
-            return entries;
+            return await client.For<EventModel>("EventModel").FindEntriesAsync();
         }
 
 

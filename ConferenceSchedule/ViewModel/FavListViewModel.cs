@@ -57,12 +57,10 @@ namespace ConferenceSchedule.ViewModel
         /// </summary>
         ObservableCollection<SessionModel> getFavList()
         {
-            var favlist =
-                new ObservableCollection<SessionModel>(App.DataStorage.GetSchedule("where IsFav = 1")
+            return new ObservableCollection<SessionModel>(App.DataStorage.GetSchedule("where IsFav = 1")
                     .OrderBy(session => session.CONFERENCEDAY.Date)
                     .ThenBy(session => session.STARTTIME)
                     .ToList());
-            return favlist;
         }
     }
 }
